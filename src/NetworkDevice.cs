@@ -56,6 +56,7 @@ namespace melriza
             wpf.Port = ndi.port;
             wpf.TTL = ndi.ttl;
             wpf.Timeout = ndi.timeout;
+            wpf.Enabled = ndi.enabled;
             wpf.Frequency = ndi.frequency;
             wpf.Time = ndi.time;
             wpf.TimePrefix = ndi.timeprefix;

@@ -294,8 +294,8 @@ namespace melriza
             this.TextBox_IPv4.Text = "not set";
             this.TextBox_Page.Text = "not set";
             this.TextBox_Frequency.Text = "10";
-            this.ComboBox_Method.SelectedItem = 0;
-            this.ComboBox_Lookup.SelectedItem = 0;
+            this.ComboBox_Method.SelectedIndex = 0;
+            this.ComboBox_Lookup.SelectedIndex = 0;
             // Clearing marks the entry as new, so the owner can tell through IsNewItem whether an
             // Update adds an entry or edits one.
             newitem = true;
@@ -315,6 +315,9 @@ namespace melriza
             ValidateHost();
             ValidatePage();
             ValidateIPv4();
+            ValidatePort();
+            ValidateTTL();
+            ValidateTimeout();
 
             // OnUpdate passes this control as sender, unlike the other events, which pass the
             // clicked label. That lets the owner read the Update* properties from the sender.

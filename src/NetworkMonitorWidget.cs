@@ -275,7 +275,7 @@ namespace melriza
             NetworkDevice selected = FindNetworkDevice(wpf.UpdateTitle);
             // The form's placeholder text or an empty host means nothing was entered, so nothing
             // is added or changed.
-            if (wpf.UpdateHost == "Enter New Title" || wpf.UpdateHost == null)
+            if (wpf.UpdateTitle == "Enter New Title" || wpf.UpdateHost == null)
             {
                 return;
             }
