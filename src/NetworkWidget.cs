@@ -141,6 +141,7 @@ namespace melriza
 
         public override void WriteRegistry()
         {
+            registry.WriteRegistry("title", title);
             registry.WriteRegistry("frequency", frequency);
             registry.WriteRegistry("showmac", showmac);
             registry.WriteRegistry("shownetworkname", shownetworkname);

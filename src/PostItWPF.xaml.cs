@@ -44,7 +44,7 @@ namespace melriza
         bool noteschanged = false;
         /// <summary>
         /// Assigning Notes raises TextChanged, so a programmatic set also counts as a user edit. It
-        /// is then reported on the next LostFocus.
+        /// is then reported on the next LostKeyboardFocus.
         /// </summary>
         public string Notes
         {

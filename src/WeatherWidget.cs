@@ -387,7 +387,7 @@ namespace melriza
             // Save the normal frequency before switching the timer to f. UpdateWidget uses it to
             // undo a retry interval on the next attempt.
             this.oldfrequency = this.frequency;
-            this.ResetFrequency(f);
+            if (this.timer != null) { this.timer.Set(f); }
             this.Start(); // restart timer
         }
 
@@ -927,7 +927,10 @@ namespace melriza
             {
                 // zzz.. lower to nothing..
                 if (f < 60)
-                    this.wpf.Frequency = f = 60;        // set back in user
+                {
+                    this.wpf.Frequency = 1;             // set back in user, in minutes
+                    f = 60;
+                }
                 // Restarts the timer with the new interval in seconds.
                 this.ResetFrequency(f);                     // kill anything going on..
                 ret = true;

@@ -530,7 +530,7 @@ namespace melriza
                 return null;
             }
 
-            w = AddNetworkWidget(ni, id,goactive);
+            w = AddNetworkWidget(ni, id + 1, goactive);
             
             return w;
         }

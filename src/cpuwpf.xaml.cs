@@ -172,7 +172,7 @@ namespace melriza
             {
                 ProgressBarWPF pb = new ProgressBarWPF();
                 pb.Value = 0.0;
-                pb.Text = "C\\" + i.ToString() + " - 0%";
+                pb.Text = "'C" + i.ToString() + " - '0%";
                 if (i % 2 == 0)
                 {
                     StackPanel_Cores_Even.Children.Add(pb);
@@ -294,7 +294,7 @@ namespace melriza
         public void UpdateCores(int core, double coreusage)
         {
             progressBars[core + 1].Value = coreusage;
-            progressBars[core + 1].Text = "C\\" + core.ToString() + " - 0.00%";
+            progressBars[core + 1].Text = "'C" + core.ToString() + " - '0.00%";
         }
         private void Label_Up_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
