@@ -100,6 +100,8 @@ namespace melriza
             // constructor sets.
             InitializeWidget();
             InitializeWPF();
+            // The fly-in completes the toggle that OnFlyOutCompleted starts on the way out.
+            statuswpf.OnFlyInCompleted += new EventHandler(OnFlyOutCompleted);
             InitializeTimer();
         }
         #endregion ctor
