@@ -164,7 +164,11 @@ namespace NativeWifi
 
         ~WlanClient()
         {
-            Wlan.WlanCloseHandle(clientHandle, IntPtr.Zero);
+            // A constructor that failed leaves no handle to close.
+            if (clientHandle != IntPtr.Zero)
+            {
+                Wlan.WlanCloseHandle(clientHandle, IntPtr.Zero);
+            }
         }
 
         public WlanInterface[] Interfaces
