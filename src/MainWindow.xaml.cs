@@ -48,7 +48,7 @@ namespace melriza
 
         private void OnExit(object sender, EventArgs e)
         {
-            widgets.Stop();
+            // Disposing a widget stops its timer and closes its fly-out.
             widgets.Dispose();
             tray.CloseTray();
             Application.Current.Shutdown();
