@@ -284,5 +284,13 @@ public partial class DebugConsole : Window
       {
       this.Hide();
       }
+
+   // The window's X hides it like the Hide button, so the tray can show it again; application
+   // shutdown ignores the cancel.
+   private void DebugConsole_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+      {
+      e.Cancel = true;
+      this.Hide();
+      }
    }
 }

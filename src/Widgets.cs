@@ -627,11 +627,11 @@ namespace melriza
 
         private void UpdateDisplayPanel()
         {
-            // add controls to the mainpanel
-            // they should already be ordered by position
+            // add controls to the mainpanel in position order; a stable sort keeps creation order
+            // on a first run, where every position is equal
             // the controls at lower positions will just be added first and then higher later
 
-            foreach (BaseWidget w in activelist)
+            foreach (BaseWidget w in activelist.Cast<BaseWidget>().OrderBy(widget => widget.WidgetPosition))
             {
                 // On first run, or when the stored position is out of range, the control is
                 // appended; otherwise it is inserted at its stored index, so widgets added earlier
