@@ -202,16 +202,16 @@ namespace melriza
 
         public void OnShowStatusChecked(object sender, EventArgs e)
         {
-            // The status toggles are not written to the registry here. They are saved only on the
-            // next WriteRegistry call from another handler or from Apply.
             showstatus = true;
             wpf.ShowStatus = true;
+            WriteRegistry();
         }
 
         public void OnShowStatusUnchecked(object sender, EventArgs e)
         {
             showstatus = false;
             wpf.ShowStatus = false;
+            WriteRegistry();
         }
 
         public override void UpdateDisplay()

@@ -101,8 +101,7 @@ namespace melriza
         }
 
         /// <summary>
-        /// SNMP is named here, but Update has no SNMP branch, so a device set to SNMP shows
-        /// "Updating..." and then gets no further check.
+        /// SNMP is named here, but Update has no SNMP branch, so the method list does not offer it.
         /// </summary>
         public static string GetMethodString(int value)
         {
@@ -313,6 +312,7 @@ namespace melriza
                       worker.Host = ndi.host;
                       worker.IPv4 = ndi.ipv4;
                       worker.Page = ndi.page;
+                      worker.Timeout = ndi.timeout;
                       if (ndi.method == NetworkDeviceItem.UpdateMethod.HTTPS.GetHashCode()) { worker.Method = NetworkDeviceItem.UpdateMethod.HTTPS; }
                       else { worker.Method = NetworkDeviceItem.UpdateMethod.HTTP; }
                       if (ndi.lookup == NetworkDeviceItem.LookupMethod.DNS.GetHashCode()) { worker.Lookup = NetworkDeviceItem.LookupMethod.DNS; }
@@ -339,10 +339,6 @@ namespace melriza
                 if (ndi.lookup == NetworkDeviceItem.LookupMethod.DNS.GetHashCode()) { worker.Lookup = NetworkDeviceItem.LookupMethod.DNS; }
                 else if (ndi.lookup == NetworkDeviceItem.LookupMethod.IP.GetHashCode()) { worker.Lookup = NetworkDeviceItem.LookupMethod.IP; }
 
-                // This connects synchronously on the UI thread before the worker runs. The success
-                // it sets is overwritten by whichever worker callback fires next.
-                if (ndi.lookup == NetworkDeviceItem.LookupMethod.DNS.GetHashCode()) { ndi.success = Utilities.networkinfo.SubmitTcpUpdateRequestDNS(ndi.host, ndi.port); }
-                else if (ndi.lookup == NetworkDeviceItem.LookupMethod.IP.GetHashCode()) { ndi.success = Utilities.networkinfo.SubmitTcpUpdateRequestIP(ndi.ipv4, ndi.port); }
                 worker.RunWorkerAsync();
             }
             catch (System.Exception e)

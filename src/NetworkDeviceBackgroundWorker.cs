@@ -93,6 +93,7 @@ namespace melriza
             // Initialization
             success = false;
             roundtriptime = 0;
+            errormessage = "";
 
             try
             {

@@ -179,10 +179,14 @@ namespace melriza
             get
             {
                 int hour = DateTime.Now.Hour;
-                // 0h stays "00" and 12h stays "12", so midnight shows as 00 and noon as 12.
+                // 0h becomes "12" and 12h stays "12", so midnight and noon both show as 12.
                 if (hour > 12)
                 {
                     hour -= 12;
+                }
+                else if (hour == 0)
+                {
+                    hour = 12;
                 }
                 return hour.ToString("00") + ":" + DateTime.Now.Minute.ToString("00") + ":" + DateTime.Now.Second.ToString("00");
             }

@@ -933,6 +933,7 @@ namespace melriza
                 }
                 // Restarts the timer with the new interval in seconds.
                 this.ResetFrequency(f);                     // kill anything going on..
+                this.oldfrequency = f;                      // so a pending retry does not put the old one back
                 ret = true;
                 result = "Weather Widget:  Apply Changes - Frequency [" + oldfreq.ToString() + " -> " + newfreq.ToString() + "]";
                 Utilities.console.AppendLine(this.debugconsoleid, result);
