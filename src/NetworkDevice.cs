@@ -101,7 +101,7 @@ namespace melriza
         }
 
         /// <summary>
-        /// SNMP is named here, but Update has no SNMP branch, so the method list does not offer it.
+        /// SNMP is named here, but Update has no SNMP check, so the method list does not offer it.
         /// </summary>
         public static string GetMethodString(int value)
         {
@@ -235,9 +235,8 @@ namespace melriza
 
         /// <summary>
         /// The isupdating flag blocks re-entry while a check is in flight. The timer is stopped for
-        /// the duration and restarted only by StartUpdates in a success or failure handler. If a
-        /// method matches no branch, neither handler runs, so the flag stays set and the timer
-        /// stays stopped.
+        /// the duration and restarted only by StartUpdates in a success or failure handler. A
+        /// method with no check of its own, such as SNMP, fails at once, so polling goes on.
         /// </summary>
         private void Update()
         {
@@ -266,6 +265,11 @@ namespace melriza
                 else if (ndi.method == NetworkDeviceItem.UpdateMethod.TCP.GetHashCode())
                 {
                     PerformTCPCheckAndUpdate();
+                }
+                else
+                {
+                    ndi.error = GetMethodString(ndi.method) + " Not Supported";
+                    RequestFailed();
                 }
             }
             catch { StartUpdates(); }
@@ -312,6 +316,7 @@ namespace melriza
                       worker.Host = ndi.host;
                       worker.IPv4 = ndi.ipv4;
                       worker.Page = ndi.page;
+                      worker.Port = ndi.port;
                       worker.Timeout = ndi.timeout;
                       if (ndi.method == NetworkDeviceItem.UpdateMethod.HTTPS.GetHashCode()) { worker.Method = NetworkDeviceItem.UpdateMethod.HTTPS; }
                       else { worker.Method = NetworkDeviceItem.UpdateMethod.HTTP; }

@@ -122,8 +122,8 @@ namespace melriza
             }
             finally
             {
-                // Raises the outcome event from the worker thread as soon as the check returns,
-                // including after an exception.
+                // Raises the outcome event, once per check, from the worker thread as soon as the
+                // check returns, including after an exception.
                 CloseOutResponse();
             }
         }
@@ -246,7 +246,6 @@ namespace melriza
         //
         private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            CloseOutResponse();
         }
 
         private void CloseOutSubmit()
@@ -295,21 +294,23 @@ namespace melriza
             try
             {
                 string uri = "";
+                // Port 0 (not set), 80 and 443 leave the scheme's default port.
+                string portString = "";
 
-                if (port != 80 || port != 443)
+                if (port != 0 && port != 80 && port != 443)
                 {
-                    string portString = ":" + port.ToString();
+                    portString = ":" + port.ToString();
                 }
 
                 if (page == "not set" || page == null) { page = ""; }
 
                 if (secure)
                 {
-                    uri = "https://" + target + "/" + page;
+                    uri = "https://" + target + portString + "/" + page;
                 }
                 else
                 {
-                    uri = "http://" + target + "/" + page;
+                    uri = "http://" + target + portString + "/" + page;
                 }
 
                 // Primary
@@ -320,9 +321,6 @@ namespace melriza
             {
                 errormessage = "HUR: " + e.Message;
             }
-
-            // Raises the outcome event here after the request, whether it succeeded or failed.
-            CloseOutResponse();
         }
 
         // HTTP Requests ------------------------------------------------------ 
@@ -481,6 +479,10 @@ namespace melriza
             catch (Exception ex)
             {
                 errormessage = ex.Message;
+            }
+            finally
+            {
+                ping.Dispose();
             }
 
             return 0;

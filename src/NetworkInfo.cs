@@ -167,10 +167,9 @@ namespace melriza
             {
                 s += "I";
             }
-            // Pads with one dot per 5 points still missing up to 100, so together with the bars a
-            // 0-100 quality gives a 20-character gauge; e.g. 72 gives 15 bars and 6 dots because
-            // both loops round up.
-            for (; signal < 100; signal += 5) 
+            // Pads with one dot per whole 5 points still missing up to 100, so together with the
+            // bars a 0-100 quality gives a 20-character gauge; e.g. 72 gives 15 bars and 5 dots.
+            for (; signal <= 95; signal += 5) 
             {
                 s += ".";
             }

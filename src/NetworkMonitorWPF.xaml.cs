@@ -283,7 +283,14 @@ namespace melriza
 
         private void TextBox_Frequency_TextChanged(object sender, TextChangedEventArgs e)
         {
+            // Text that ValidateFrequency puts back raises this handler again, so only the call
+            // whose text was kept notifies the owner.
+            string text = this.TextBox_Frequency.Text;
             ValidateFrequency();
+            if (this.TextBox_Frequency.Text == text && this.OnFrequencyChanged != null)
+            {
+                this.OnFrequencyChanged(sender, e);
+            }
         }
 
         public void ClearInput()

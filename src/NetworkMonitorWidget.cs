@@ -105,6 +105,13 @@ namespace melriza
         private void InitializeDevices()
         {
             int count = 0;
+            // A new control reloads every stored device, so the devices of an earlier control are
+            // stopped and dropped first.
+            foreach (NetworkDevice n in devicelist)
+            {
+                n.Dispose();
+            }
+            devicelist.Clear();
             // Devices are stored as subkeys named "Device-<title>". The title left after removing
             // the prefix is used to reload the device.
             String[]devices = registry.GetSubKeys();
@@ -116,9 +123,9 @@ namespace melriza
                     // A device that fails to load is skipped, so the other devices still load.
                     try
                     {
-                        title = s.Replace("Device-", "");
-                        count++;
+                        title = s.Remove(s.IndexOf("Device-"), "Device-".Length);
                         AddDevice(title);
+                        count++;
 
                         // nd always refers to the device created last, so the first device loaded
                         // becomes the selected one.

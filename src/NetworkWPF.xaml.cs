@@ -341,7 +341,9 @@ namespace melriza
             }
             catch
             {
+                // Restoring the text raises this handler again, and that call notifies the owner.
                 TextBox_Frequency.Text = frequency.ToString();
+                return;
             }
             if (OnFrequencyChanged != null) OnFrequencyChanged(sender, e);
         }

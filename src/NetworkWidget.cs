@@ -262,8 +262,11 @@ namespace melriza
             try
             {
                 // The adapter is looked up again after an address change, because the cached
-                // NetworkInterface can hold stale data.
-                if (this.ni == null || networkaddresschanged)
+                // NetworkInterface can hold stale data. The flag is cleared before the lookup, so
+                // a change event that arrives during it is kept for the next update.
+                bool addresschanged = networkaddresschanged;
+                networkaddresschanged = false;
+                if (this.ni == null || addresschanged)
                     this.ni = Utilities.networkinfo.GetInterface(this.networkname);
 
                 if (this.ni == null)
@@ -272,12 +275,8 @@ namespace melriza
                     error = "[Interface Error]";
                 }
 
-                if (networkaddresschanged && ni != null)
+                if (addresschanged && ni != null)
                     AppendLineToLog("Network Address Changed [" + Utilities.networkinfo.GetIPV4(ni));
-
-                // Cleared even when the lookup fails or throws, so the next update reuses the
-                // cached adapter unless another change event arrives.
-                networkaddresschanged = false;
             }
             catch (Exception e)
             {
@@ -435,6 +434,7 @@ namespace melriza
             catch (Exception e)
             {
                 this.AppendLineToLog("Update Wireless Error - " + e.Message);
+                error = "[Wireless Error]";
             }
         }
 

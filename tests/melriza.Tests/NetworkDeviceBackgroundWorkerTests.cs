@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using Xunit;
 
@@ -14,14 +15,17 @@ namespace melriza.Tests
             worker.Lookup = NetworkDeviceItem.LookupMethod.IP;
             worker.IPv4 = ipv4;
 
-            bool? succeeded = null;
+            List<bool> outcomes = new List<bool>();
             ManualResetEvent done = new ManualResetEvent(false);
-            worker.OnRequestSucceeded += (s, e) => { succeeded = succeeded ?? true; done.Set(); };
-            worker.OnRequestFailed += (s, e) => { succeeded = succeeded ?? false; done.Set(); };
+            worker.OnRequestSucceeded += (s, e) => outcomes.Add(true);
+            worker.OnRequestFailed += (s, e) => outcomes.Add(false);
+            worker.RunWorkerCompleted += (s, e) => done.Set();
             worker.RunWorkerAsync();
 
             Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
-            return succeeded.Value;
+            // The owner hears of each check exactly once.
+            Assert.Single(outcomes);
+            return outcomes[0];
         }
 
         [Fact]

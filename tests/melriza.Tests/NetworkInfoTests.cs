@@ -56,7 +56,7 @@ namespace melriza.Tests
         [Fact]
         public void SignalAndMacAreFormattedForDisplay()
         {
-            Assert.Equal("IIIIIIIIIIIIIII......", networkinfo.GetSignalString(72));
+            Assert.Equal("IIIIIIIIIIIIIII.....", networkinfo.GetSignalString(72));
             Assert.Equal("00:1A:2B:3C:4D:5E", networkinfo.GetMACString("001A2B3C4D5E"));
             Assert.Equal("001A2B", networkinfo.GetMACString("001A2B"));
         }
