@@ -114,8 +114,8 @@ namespace melriza
                 requeststatus = RequestStatus.Running;
                 WebResponse response = request.GetResponse();
                 Stream stream = response.GetResponseStream();
-                // Status is set to Success before parsing, so ProcessResponse sees Success even if
-                // the body later fails to parse.
+                // Status is set to Success before parsing; a body that fails to parse turns it to
+                // Failed, and ProcessResponse sees that status.
                 requeststatus = RequestStatus.Success;
                 ProcessRequestComplete(stream);
                 response.Close();
@@ -126,7 +126,8 @@ namespace melriza
                 requeststatus = RequestStatus.Failed;
                 return false;
             }
-            return true;
+            // A body that does not parse leaves the status Failed.
+            return (requeststatus == RequestStatus.Success);
         }
 
         public bool SubmitASyncRequest(string url, int timeoutmilliseconds)
@@ -165,31 +166,33 @@ namespace melriza
                 Stream stream = myHttpWebResponse.GetResponseStream();
                 requeststatus = RequestStatus.Success;
                 ProcessRequestComplete(stream);
-                // Runs after ProcessRequestComplete has closed the stream, so reading it here
-                // throws and the catch records a RespCallback error message.
-                LogResponse(stream);
                 myHttpWebResponse.Close();
             }
             catch (Exception ex)
             {
-                requeststatus = RequestStatus.Failed;
-                errormessage = "AsyncRestClient RespCallback Error " + ex.Message;             
+                // A timed-out request was aborted, which lands here; it keeps its status and
+                // message, and the handler hears of the failure either way.
+                if (requeststatus != RequestStatus.TimedOut)
+                {
+                    requeststatus = RequestStatus.Failed;
+                    errormessage = "AsyncRestClient RespCallback Error " + ex.Message;
+                }
+                ProcessRequestComplete(null);
             }
         }
         private void TimeoutCallback(object state, bool timedOut)
         {
             if (timedOut)
             {
-                // Abort makes the pending EndGetResponse throw, so RespCallback then sets the
-                // status back to Failed.
+                // Abort makes the pending EndGetResponse throw, so RespCallback then reports the
+                // time-out to the handler.
                 requeststatus = RequestStatus.TimedOut;
+                errormessage = "AsyncRestClient Timed Out";
                 HttpWebRequest request = state as HttpWebRequest;
                 if (request != null)
                 {
                     request.Abort();
                 }
-                errormessage = "AsyncRestClient Timed Out";
-                
             }
         }
 
@@ -215,20 +218,21 @@ namespace melriza
             args.Data = "No Data Processed";
 
 
-            // This branch invokes without a null check, and the code below still runs, so a
-            // handler can be called twice.
+            // A failed or timed-out request has no body to read, so the handler is told at once.
             if (requeststatus == RequestStatus.Failed || requeststatus == RequestStatus.TimedOut)
             {
-                ProcessResponse.Invoke(this, args);
-
+                if (ProcessResponse != null)
+                {
+                    ProcessResponse.Invoke(this, args);
+                }
+                return;
             }
 
             try
             {
                 reader = new StreamReader(reply);
                 strrep = reader.ReadToEnd();
-                // A non-XML body throws here; the catch updates args but never invokes the
-                // handler, so the caller gets no callback.
+                // A non-XML body throws here, and the catch reports the failure to the handler.
                 xdoc.LoadXml(strrep);
                 reader.Close();
                 reply.Close();
@@ -249,8 +253,12 @@ namespace melriza
             }
             catch (Exception ex)
             {
-                args.Status = RequestStatus.Failed;
-                args.Message = ex.Message;              
+                args.Status = requeststatus = RequestStatus.Failed;
+                args.Message = errormessage = ex.Message;
+                if (ProcessResponse != null)
+                {
+                    ProcessResponse.Invoke(this, args);
+                }
             }
         }
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Net.NetworkInformation;
 using System.ComponentModel;
+using System.Globalization;
 using System.Xml;
 
 namespace melriza
@@ -250,6 +251,7 @@ namespace melriza
             temperature = "---";
             dewpoint = "---";
             humidity = "---";
+            heatindex = "---";
 
             try
             {
@@ -305,7 +307,7 @@ namespace melriza
                     if (paramtype != null && paramtype.Equals("current observations"))
                     {
                         // Process Temperature 
-                        XmlNodeList nodestemp = nodeparams.SelectNodes("//temperature");
+                        XmlNodeList nodestemp = nodeparams.SelectNodes(".//temperature");
                         if (nodestemp == null)
                         {
                             status = "Forecast Weather Unresolved Temps";
@@ -346,7 +348,7 @@ namespace melriza
                         //      <humidity type="relative" units="percent" time-layout="k-p1h-n1-1">
                         //        <name>Hourly Relative Humidity</name>
                         //        <value>79</value>
-                        XmlNodeList nodeshumid = nodeparams.SelectNodes("//humidity");
+                        XmlNodeList nodeshumid = nodeparams.SelectNodes(".//humidity");
                         if (nodeshumid == null)
                         {
                             status = "Forecast Weather Unresolved Humditity";
@@ -432,7 +434,7 @@ namespace melriza
                     return;
                 }
 
-                double dtemp = Double.Parse(nodetemp.Attributes.GetNamedItem("value").InnerText);
+                double dtemp = Double.Parse(nodetemp.Attributes.GetNamedItem("value").InnerText, CultureInfo.InvariantCulture);
                 // The cast truncates toward zero: 72.9 becomes 72 and -3.7 becomes -3.
                 int itemp = (int)(dtemp);
                 temperature = itemp.ToString();
@@ -481,8 +483,8 @@ namespace melriza
             {
                 try
                 {
-                    tdbl = Double.Parse(t);
-                    hdbl = Double.Parse(h);
+                    tdbl = Double.Parse(t, CultureInfo.InvariantCulture);
+                    hdbl = Double.Parse(h, CultureInfo.InvariantCulture);
 
                     // Simple estimate; e.g. T = 70 and H = 50 give 0.5 × (70 + 61 + 2.4 + 4.7) =
                     // 69.05, which shows as 69.

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Collections;
+using System.Globalization;
 using System.Xml;
 
 namespace melriza
@@ -278,8 +279,8 @@ public class WeatherForecastBackgroundWorker : BackgroundWorker
          // get all min and max temp values
          foreach(XmlNode node in temps)
             {
-            min = double.Parse(node.Attributes.GetNamedItem("min").InnerText);
-            max = double.Parse(node.Attributes.GetNamedItem("max").InnerText);
+            min = double.Parse(node.Attributes.GetNamedItem("min").InnerText, CultureInfo.InvariantCulture);
+            max = double.Parse(node.Attributes.GetNamedItem("max").InnerText, CultureInfo.InvariantCulture);
             
             // The cast truncates toward zero: 71.9 becomes 71 and -3.7 becomes -3.
             minint = (int) min;
@@ -394,9 +395,8 @@ public class WeatherForecastBackgroundWorker : BackgroundWorker
          if(summarization.Equals("24hourly") == true)
             {
             XmlNode layoutkey = node.SelectSingleNode("layout-key");
-            // The leading "//" searches the whole document, not just this time-layout node, so
-            // nodes[0] is the first start-valid-time anywhere.
-            XmlNodeList nodes = node.SelectNodes("//start-valid-time");
+            // Only this time-layout's own start times are read, so nodes[0] is its first day.
+            XmlNodeList nodes = node.SelectNodes("start-valid-time");
             
             // first item in list is layout key check
             if(nodes.Count > 0 && layoutkey.InnerText.Equals("k-p24h-n7-1") == true)

@@ -101,8 +101,9 @@ public class WeatherLatLonBackgroundWorker : System.ComponentModel.BackgroundWor
          
          url = "http://graphical.weather.gov/xml/sample_products/browser_interface/ndfdXMLclient.php?listZipCodeList=" + zipcode;                
          
-         // Unlike the forecast worker, this one passes the Async setting through to the client.
-         success = restclient.SubmitRequest(url,this.async,timeout);         
+         // Like the forecast worker, the request runs synchronously on this worker thread
+         // regardless of Async, so it completes before WorkerCompleted reads success.
+         success = restclient.SubmitRequest(url,false,timeout);         
          }
 
       // unhandled exceptions here lock up BG Worker
