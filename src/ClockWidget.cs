@@ -23,6 +23,7 @@ namespace melriza
 
         public override void Dispose()
         {
+            Microsoft.Win32.SystemEvents.TimeChanged -= new EventHandler(OnSystemTimeChanged);
             base.Dispose();
             wpf = null;
         }

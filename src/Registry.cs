@@ -75,16 +75,20 @@ namespace melriza
         {
             // No null check on reggroup; with no group this opens the program key with a trailing
             // backslash.
-            RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup);
-            return regkey.GetSubKeyNames();            
+            using (RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup))
+            {
+                return regkey.GetSubKeyNames();
+            }
         }
 
         public void WriteBaseRegistry(string field, string value)
         {
             if(regname != null && field != null) 
             {
-                RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname);
-                regkey.SetValue(field, value);
+                using (RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname))
+                {
+                    regkey.SetValue(field, value);
+                }
             }
         }
 
@@ -92,10 +96,12 @@ namespace melriza
         {
             try 
             {
-                RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname);
-                // A value stored as anything other than a string makes the cast throw, and the
-                // catch turns that into null.
-                return (string)regkey.GetValue(field);
+                using (RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname))
+                {
+                    // A value stored as anything other than a string makes the cast throw, and the
+                    // catch turns that into null.
+                    return (string)regkey.GetValue(field);
+                }
             }
             catch { }
             return null;
@@ -105,8 +111,10 @@ namespace melriza
         {
             if(regname != null && reggroup != null && field != null) 
             {
-                RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup);
-                regkey.SetValue(field, value);
+                using (RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup))
+                {
+                    regkey.SetValue(field, value);
+                }
             }
         }
 
@@ -134,8 +142,10 @@ namespace melriza
             string temp = defaultvalue;
             try 
             {
-                RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup);
-                temp = (string)regkey.GetValue(field);
+                using (RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup))
+                {
+                    temp = (string)regkey.GetValue(field);
+                }
                 if(temp == null) 
                 {
                     temp = defaultvalue;
@@ -153,16 +163,18 @@ namespace melriza
             int temp = defaultvalue;
             try 
             {
-                RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup);
-                if(regkey == null) 
+                using (RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup))
                 {
-                    temp = defaultvalue;
-                }
-                else 
-                {
-                    // A missing value gives int.Parse(null), which throws and falls back to the
-                    // default, as does any non-numeric text.
-                    temp = int.Parse((string)regkey.GetValue(field));
+                    if(regkey == null) 
+                    {
+                        temp = defaultvalue;
+                    }
+                    else 
+                    {
+                        // A missing value gives int.Parse(null), which throws and falls back to
+                        // the default, as does any non-numeric text.
+                        temp = int.Parse((string)regkey.GetValue(field));
+                    }
                 }
             }
             catch 
@@ -178,8 +190,11 @@ namespace melriza
             bool temp = defaultvalue;
             // No try/catch here, so registry errors reach the caller instead of returning the
             // default.
-            RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup);
-            string str = (string)regkey.GetValue(field);
+            string str;
+            using (RegistryKey regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regname + "\\" + reggroup))
+            {
+                str = (string)regkey.GetValue(field);
+            }
             if (str == null)
             {
                 temp = defaultvalue;

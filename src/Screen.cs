@@ -98,14 +98,14 @@ namespace melriza
             UpdateScreenSize();
             UpdateAppSize();
 
-            // The screen size is refreshed on display changes, but the window is not moved until
-            // UpdateAppSize runs again.
+            // On display changes the screen size is refreshed and the window placed again.
             SystemEvents.DisplaySettingsChanged += new EventHandler(SystemEvents_DisplaySettingsChanged);
         }
 
         void SystemEvents_DisplaySettingsChanged(object sender, System.EventArgs e) 
         {
             UpdateScreenSize(); 
+            UpdateAppSize();
         }
 
         public void UpdateScreenSize()

@@ -27,10 +27,10 @@ namespace melriza
 
                 string rString = OSVersion;
                 // Runs a WMI query on every get, so the call is slow if made every tick.
-                ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem");
                 // We should only get one item, so only go through once
-
-                foreach (ManagementObject obj in search.Get())
+                using (ManagementObjectSearcher search = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem"))
+                using (ManagementObjectCollection results = search.Get())
+                foreach (ManagementObject obj in results)
                 {
 
                     // Order matters: "Microsoft(R)" is shortened before the plain "Microsoft "
@@ -248,9 +248,10 @@ namespace melriza
                 DateTime dt = DateTime.Now;
 
                 SelectQuery query = new SelectQuery("SELECT LastBootUpTime FROM Win32_OperatingSystem WHERE Primary='true'");
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
                 // Keeps the last match; with no match the result falls back to the current time.
-                foreach (ManagementObject managedObject in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
+                using (ManagementObjectCollection results = searcher.Get())
+                foreach (ManagementObject managedObject in results)
                 {
                     dt = ManagementDateTimeConverter.ToDateTime(managedObject.Properties["LastBootUpTime"].Value.ToString());
                 }

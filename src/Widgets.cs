@@ -58,10 +58,13 @@ namespace melriza
 
         public virtual void Dispose()
         {
+            // The timer goes first, so no tick polls a disposed widget.
+            timer.Dispose();
             foreach (BaseWidget w in activelist)
             {
                 w.Dispose();
             }
+            globalwidget.Dispose();
         }
 
         // METHODS --------------------------------------
@@ -308,11 +311,12 @@ namespace melriza
                 w.Stop();
                 // Positions are saved before the control leaves the panel, while this widget is
                 // still in activelist; its own entry is then overwritten with the index it holds
-                // at that moment.
+                // at that moment. The widgets left are saved again once it is gone.
                 w.WidgetPosition=0;
                 WriteWidgetPositions();
                 mainpanel.Children.Remove(w.WPFControl);
                 activelist.Remove(w);
+                WriteWidgetPositions();
                 openlist.Add(w.WidgetTitle);
                 w.Dispose();
             }

@@ -75,15 +75,16 @@ namespace melriza
             tbContent.ScrollToEnd();
         }
         /// <summary>
-        /// Splitting on '\r' gives one token per line plus a trailing empty token after the last
-        /// Environment.NewLine. For example, 17 lines give 18 tokens; with maxlines 15, 3 are
-        /// dropped and tokens 3..16 are kept, so 14 lines remain.
+        /// Splitting on '\r' gives one token per line plus a last token after the last
+        /// Environment.NewLine, empty unless a line is still unfinished. For example, 17 lines
+        /// give 18 tokens; with maxlines 15, 2 are dropped and tokens 2..16 are kept with the last
+        /// one, so 15 lines remain.
         /// </summary>
         void ClipContentToMaxLines()
         {
             string[] tokens = tbContent.Text.Split(new char[] { '\r' });
 
-            int numlinestoremove = tokens.Length - maxlines;
+            int numlinestoremove = tokens.Length - 1 - maxlines;
             if ( numlinestoremove > 0)
             {
                 tbContent.Text = "";
@@ -95,6 +96,7 @@ namespace melriza
                     tokens[i] = tokens[i].Replace("\n", "");
                     tbContent.Text += tokens[i] + Environment.NewLine;
                 }
+                tbContent.Text += tokens[tokens.Length - 1].Replace("\n", "");
             }
         }
         public void Stop()
