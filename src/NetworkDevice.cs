@@ -268,7 +268,7 @@ namespace melriza
                 }
                 else
                 {
-                    ndi.error = GetMethodString(ndi.method) + " Not Supported";
+                    ndi.error = "Method Not Supported";
                     RequestFailed();
                 }
             }
