@@ -149,12 +149,10 @@ namespace melriza
 
         public void UpdateTaskBarChanged()
         {
-            EventArgs e = new EventArgs();
             taskbar = wpf.TaskBar;
             WriteRegistry();
             if (OnTaskBarChanged != null)
             {
-                // Listeners receive null event arguments, not the EventArgs created above.
                 OnTaskBarChanged(this, null);
             }
         }

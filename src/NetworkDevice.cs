@@ -200,7 +200,7 @@ namespace melriza
         /// </summary>
         public string GetUpdateTime()
         {
-            TimeSpan ts = new TimeSpan(0, 0, ndi.frequency); ;
+            TimeSpan ts = new TimeSpan(0, 0, ndi.frequency);
 
             DateTime dt = DateTime.Now.Add(ts);
             return dt.ToLongTimeString(); 

@@ -153,7 +153,7 @@ namespace melriza
             {
                 string networkName = new string(Encoding.ASCII.GetChars(net.dot11Ssid.SSID, 0, (int)net.dot11Ssid.SSIDLength));
                 if (networkName == SSID) {
-                    return (double)net.wlanSignalQuality;
+                    return net.wlanSignalQuality;
                 }
             }
             return 0;

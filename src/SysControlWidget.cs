@@ -121,7 +121,7 @@ namespace melriza
 		{
 			wpf = new SysControlWPF();
 			wpfcontrol = wpf;
-			statuswpf.WidgetUserControl = (UserControl)wpfcontrol;
+			statuswpf.WidgetUserControl = wpfcontrol;
 			statuswpf.Header = name+" Log";
 			statuswpf.OnFlyOutCompleted += OnFlyOutCompleted;
 			statuswpf.FlyOutHeight = 150;

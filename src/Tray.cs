@@ -150,7 +150,7 @@ namespace melriza
             // Missing wiring shows a message box instead of failing silently.
             if (OnSettings != null)
             {
-                OnSettings((object)this, e);
+                OnSettings(this, e);
             }
             else
             {
@@ -162,7 +162,7 @@ namespace melriza
         {
             if (OnShowDebug != null)
             {
-                OnShowDebug((object)this, e);
+                OnShowDebug(this, e);
             }
             else
             {
@@ -174,7 +174,7 @@ namespace melriza
         {
             if (OnHideDebug != null)
             {
-                OnHideDebug((object)this, e);
+                OnHideDebug(this, e);
             }
             else
             {
@@ -186,7 +186,7 @@ namespace melriza
         {
             if (OnClearDebug != null)
             {
-                OnClearDebug((object)this, e);
+                OnClearDebug(this, e);
             }
             else
             {
