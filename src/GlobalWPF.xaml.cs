@@ -243,8 +243,8 @@ namespace melriza
                 try
                 {
                     BrushConverter bc = new BrushConverter();
-                    Brush brush1 = (Brush)bc.ConvertFromString(clr);
-                    if (brush1 != null)
+                    Brush brush = (Brush)bc.ConvertFromString(clr);
+                    if (brush != null)
                     {
                         ComboBox_CBody.Items.Add(clr);
                         ComboBox_CText.Items.Add(clr);

@@ -433,7 +433,7 @@ namespace melriza
             try
             {
                 int avgcnt = 0;
-                double avgttl = 0;
+                double avgtime = 0;
 
                 // Sends four echoes and averages only the ones that got a reply; e.g. replies of
                 // 10, 11 and 12 ms with one loss give ceil(33/3) = 11.
@@ -453,28 +453,28 @@ namespace melriza
                         if (reply.Status == IPStatus.Success)
                         {
                             avgcnt++;
-                            avgttl += reply.RoundtripTime;
+                            avgtime += reply.RoundtripTime;
                         }
                     }
                 }
 
                 // Replies that all took 0 ms give an average of 0, which callers would read as
                 // failure, so 1 is returned instead.
-                if (avgcnt > 0 && avgttl == 0)
+                if (avgcnt > 0 && avgtime == 0)
                 {
-                    avgttl = 1;
+                    avgtime = 1;
                 }
                 else if(avgcnt > 0)
                 {
                     // Rounded up, so 10.25 ms becomes 11.
-                    avgttl = Math.Ceiling(avgttl / avgcnt);
+                    avgtime = Math.Ceiling(avgtime / avgcnt);
                 }
                 else
                 {
                     errormessage = "No Replys";
                 }
 
-                return (long)avgttl;
+                return (long)avgtime;
             }
             catch (Exception ex)
             {

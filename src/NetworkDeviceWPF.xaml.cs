@@ -224,22 +224,22 @@ namespace melriza
             Label_Check.Visibility = Visibility.Hidden;
         }
         /// <summary>
-        /// Only the exact text "false" clears the flag. Any other content shows the tick according
+        /// Only the exact text "false" clears isenabled. Any other content shows the tick according
         /// to SetVisibility's choice between Visible and Hidden.
         /// </summary>
         public void ShowEnabled()
         {
-            bool flag = true;
+            bool isenabled = true;
             string enabled = Label_Enabled.Content.ToString();
             if (enabled == "false")
             {
-                flag = false;
+                isenabled = false;
             }
             Label_Box.Visibility = Visibility.Visible;
             Label_Check.Visibility = Utilities.SetVisibility(
                 Visibility.Visible,
                 Visibility.Hidden,
-                flag);
+                isenabled);
         }
         public void HideUp()
         {

@@ -224,13 +224,13 @@ namespace melriza
             String ip = "";
             if (ni.Supports(NetworkInterfaceComponent.IPv4))
             {
-                foreach (UnicastIPAddressInformation ip_ in ni.GetIPProperties().UnicastAddresses)
+                foreach (UnicastIPAddressInformation unicast in ni.GetIPProperties().UnicastAddresses)
                 {
                     // An address counts as IPv4 when its text has a dot; the first such unicast
                     // address is used, and "----" means none was found.
-                    if (Enumerable.Contains<char>(ip_.Address.ToString(), '.'))
+                    if (unicast.Address.ToString().Contains('.'))
                     {
-                        ip = ip_.Address.ToString();
+                        ip = unicast.Address.ToString();
                         break;
                     }
                 }
@@ -248,7 +248,7 @@ namespace melriza
                 foreach (UnicastIPAddressInformation ip in ni.GetIPProperties().UnicastAddresses)
                 {
                     // The first unicast address without a dot is treated as IPv6.
-                    if (!Enumerable.Contains<char>(ip.Address.ToString(), '.'))
+                    if (!ip.Address.ToString().Contains('.'))
                     {
                         return ip.Address.ToString();
                     }
